@@ -137,6 +137,7 @@ public class levelBuild : MonoBehaviour
 	/// </summary>
 	void Start () 
 	{
+		Instance=this;
 		StarsCount.BlocksInCurrentLevel=0;
 		Screen.sleepTimeout=SleepTimeout.NeverSleep;
 		CreateUndoPool();

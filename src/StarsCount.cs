@@ -1,0 +1,5 @@
+public static class StarsCount
+{
+	public static int BlocksInCurrentLevel;
+	public static int SecondPassed;
+}

@@ -1,0 +1,5 @@
+public static class StaticSettingsForMap
+{
+	public static bool MapGame;
+	public static float size;
+}
