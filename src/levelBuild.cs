@@ -716,7 +716,7 @@ public class levelBuild : MonoBehaviour
 	
 	public void closeLevelExitMessage()
 	{
-		Destroy(GameObject.Find("levelExitMessage"));
+		LevelExitMessage.SetActive(false);
 		transparentLock.SetActive(false);
 		levelExitMessageShowed=false;
 	}
