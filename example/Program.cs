@@ -12,7 +12,7 @@ using UnityEngine.UI;
 
 public class Host
 {
-	public const float FrameSeconds=0.1f;
+	const float FrameSeconds=0.1f;
 	const string Commands="commands: tap X Y | swipe left|right | click X Y | escape | press shuffle|help|undo|pair|blocks|menu|close | wait S\n";
 	static readonly string[] Labels={"TimeText","PairButtonValue","BlockButtonValue","ShuffleButtonValue","HelpButtonValue","UndoButtonValue"};
 	static readonly string[] Messages={"YouWinMessage","YouWinOnMapMessage","YouLooseMessage","NotEnoughHelpMessage","FreePairEndedMessage","NoMoreShufflesMessage","NoMoreUndoMessage","NoUndoStepsMessage","HowBlocksMessage","HowPairMessage"};

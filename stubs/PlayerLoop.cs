@@ -18,7 +18,6 @@ namespace UnityEngine
 		public static void Frame(float seconds)
 		{
 			Time.frameCount++;
-			Time.deltaTime=seconds;
 			Time.now+=seconds;
 			List<MonoBehaviour> behaviours=GameObject.scene.SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList();
 			foreach(MonoBehaviour behaviour in behaviours)

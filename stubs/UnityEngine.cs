@@ -328,7 +328,6 @@ namespace UnityEngine
 	public static class Time
 	{
 		internal static double now;
-		public static float deltaTime;
 		public static int frameCount;
 		public static float timeSinceLevelLoad { get { return (float)now; } }
 	}
