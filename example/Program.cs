@@ -21,6 +21,8 @@ public class Host
 	public levelBuild level;
 	public bool over;
 	Dictionary<string,GameObject> objects=new Dictionary<string,GameObject>();
+	// The UI buttons' handlers, as the scene's buttons would call them.
+	Dictionary<string,Action> buttons;
 
 	/// <summary>Arguments: single|dual LEVEL [SCENE 1-3] [map SIZE].</summary>
 	public Host(params string[] args)
@@ -92,6 +94,9 @@ public class Host
 		level.CameraFor3D=objects["Main Camera"].camera;
 		level.LightMaterial=new Material{name="Light"};
 		level.DarkMaterial=new Material{name="Dark"};
+		buttons=new Dictionary<string,Action>{
+			{"shuffle",level.PushShuffleButton},{"help",level.PushHelpButton},{"undo",level.PushUndoButton},
+			{"pair",level.PushPairButton},{"blocks",level.PushBlocksButton},{"menu",level.PushMenuButton},{"close",level.closeLevelExitMessage}};
 	}
 
 	GameObject Make(string name, bool active)
@@ -114,9 +119,6 @@ public class Host
 	public string Run(string command)
 	{
 		string[] words=command.Split(new[]{' '},StringSplitOptions.RemoveEmptyEntries);
-		Dictionary<string,Action> buttons=new Dictionary<string,Action>{
-			{"shuffle",level.PushShuffleButton},{"help",level.PushHelpButton},{"undo",level.PushUndoButton},
-			{"pair",level.PushPairButton},{"blocks",level.PushBlocksButton},{"menu",level.PushMenuButton},{"close",level.closeLevelExitMessage}};
 		switch(words.Length>0 ? words[0]+words.Length : "")
 		{
 			case "tap3":
