@@ -944,12 +944,12 @@ public class levelBuild : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Rebuilds until the layout has at least one free pair. It never ends if no arrangement of the
-	/// remaining blocks gives a pair.
+	/// Rebuilds until the layout has at least one free pair. Which cells are free does not depend on
+	/// the deal, so with fewer than two free blocks no deal gives a pair and it stops after one.
 	/// </summary>
 	void RebuildLevelWithoutNull()
 	{
-		while(ServiceShuffle()==0)
+		while(ServiceShuffle()==0 & LoadedLevel.availableBlocksCount>1)
 		{
 			Debug.Log("РЕБИЛД");
 		}

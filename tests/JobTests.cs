@@ -159,6 +159,9 @@ public class JobTests
 		Assert.Contains("YouLooseMessage", Shown());
 		Assert.Equal("2", Label("BlockButtonValue"));
 		Assert.Contains("AdMobShowInterstitial", output.ToString());
+		// No deal of two blocks in one line gives a pair: a shuffle deals once and ends.
+		Run("press shuffle");
+		Assert.Equal("2", Label("BlockButtonValue"));
 
 		// Seed 5 runs into a dead end with eight blocks left; with no shuffles left that loses.
 		Start(5, "single", "0");
