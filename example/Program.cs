@@ -140,7 +140,8 @@ public class Host
 				break;
 			case "press2":
 				if(!buttons.ContainsKey(words[1])) return Commands;
-				buttons[words[1]]();
+				// A button that is not interactable takes no click.
+				if(words[1]!="help" || level.HelpButton.GetComponent<Button>().interactable) buttons[words[1]]();
 				break;
 			case "wait2":
 				for(int frames=(int)Math.Round(Number(words[1])/FrameSeconds);frames>0;frames--) Frame();

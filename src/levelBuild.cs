@@ -361,7 +361,7 @@ public class levelBuild : MonoBehaviour
 	
 	/// <summary>
 	/// A tap is handled only if the ray hits a collider. Block taps and shuffle are ignored while
-	/// the pyramid is turning or a hint is playing.
+	/// the pyramid is turning or a hint is playing, help while a hint is playing.
 	/// </summary>
 	void GestureControl()
 	{
@@ -397,14 +397,16 @@ public class levelBuild : MonoBehaviour
 					}
 					StartCoroutine(SuperShuffle());
 				}
-				if(hit.collider.gameObject.name=="help_button" )
+				if(hit.collider.gameObject.name=="help_button" & !PyramidLockedForSelection )
 				{
 					if(PlayerPrefs.GetInt("Sound")==1)
 					{
 						ButtonClickSound.audio.Play();
 					}
-					if(PairButtonValue.GetComponent<Text>().text!="0")
+					if(PairButtonValue.GetComponent<Text>().text!="0" & HelpCount>0)
 					{
+						HelpCount--;
+						HelpButtonValue.GetComponent<Text>().text=HelpCount.ToString();
 						showFreePair();
 					}
 					

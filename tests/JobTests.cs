@@ -216,10 +216,24 @@ public class JobTests
 		Run("wait 2");
 		Assert.All(marked, b => Assert.Equal(1f, b.transform.localScale.x, 3));
 		Assert.All(marked, b => Assert.Null(b.GetComponent<showPair>()));
+		// The 3D help button spends a hint too; while one plays, neither button starts another.
 		Run("tap 4 -4");
-		Assert.Equal(2, Blocks().Count(b => b.GetComponent<showPair>()!=null));
-		Assert.Equal("4", Label("HelpButtonValue"));
-		for(int i=0;i<4;i++) Run("press help");
+		Assert.Equal("3", Label("HelpButtonValue"));
+		Run("tap 4 -4");
+		Run("press help");
+		Assert.Equal("3", Label("HelpButtonValue"));
+		Assert.All(Blocks().Where(b => b.GetComponent<showPair>()!=null), b => Assert.Equal(1.2f, b.transform.localScale.x, 3));
+		// Hints 0.8 s apart overlap, seed 0 hints one pair twice; each block gets its size back.
+		for(int i=0;i<3;i++)
+		{
+			Run("wait 0.6");
+			Run("press help");
+		}
+		Run("wait 2");
+		Run("tap 4 -4");
+		Assert.Equal("0", Label("HelpButtonValue"));
+		Assert.DoesNotContain(Blocks(), b => b.GetComponent<showPair>()!=null);
+		Assert.All(Blocks(), b => Assert.Equal(1f, b.transform.localScale.x, 3));
 		Run("press help");
 		Assert.Contains("NotEnoughHelpMessage", Shown());
 
