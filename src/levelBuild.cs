@@ -576,8 +576,8 @@ public class levelBuild : MonoBehaviour
 		}
 		// Random.Range with ints excludes the upper bound, so any index in FreePairs can be
 		// picked; an empty list would make FreePairs[0] throw.
-		int Random=UnityEngine.Random.Range(0,FreePairs.Count);
-		StartCoroutine(showFreePairCoroutine(FreePairs[Random]));
+		int pairIndex=UnityEngine.Random.Range(0,FreePairs.Count);
+		StartCoroutine(showFreePairCoroutine(FreePairs[pairIndex]));
 		
 		
 		
