@@ -857,12 +857,12 @@ public class levelBuild : MonoBehaviour
 	void drawSelection(int blockNumber)
 	{
 		Transform currentBlock=LoadedLevel.blocksOnLevel[blockNumber].transform;
-		GameObject newBlock=Instantiate(SelectFrameForBlock,currentBlock.position,currentBlock.rotation) as GameObject;
+		GameObject selectFrame=Instantiate(SelectFrameForBlock,currentBlock.position,currentBlock.rotation) as GameObject;
 		// The selection frame is scaled by the level size so it fits blocks that were built at
 		// that scale.
-		newBlock.transform.localScale=new Vector3(newBlock.transform.localScale.x*localSize,newBlock.transform.localScale.y*localSize,newBlock.transform.localScale.z*localSize);
-		newBlock.transform.parent=currentBlock.transform;
-		newBlock.name="select";
+		selectFrame.transform.localScale=new Vector3(selectFrame.transform.localScale.x*localSize,selectFrame.transform.localScale.y*localSize,selectFrame.transform.localScale.z*localSize);
+		selectFrame.transform.parent=currentBlock.transform;
+		selectFrame.name="select";
 	}
 	
 	/// <summary>
