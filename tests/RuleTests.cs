@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The rules that the jobs rest on: which blocks are free, how pairs are counted and dealt, and how
+/// The rules that play rests on: which blocks are free, how pairs are counted and dealt, and how
 /// a touch is read.
 /// </summary>
 public class RuleTests

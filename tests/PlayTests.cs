@@ -9,16 +9,16 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization=true)]
 
 /// <summary>
-/// One test a job of the plan, played on the example's scene as a player would: seeded deals,
-/// frames and input through Host.Run, and what the screen shows.
+/// One test for each thing a player can do, played on the example's scene as a player would:
+/// seeded deals, frames and input through Host.Run, and what the screen shows.
 /// </summary>
-public class JobTests
+public class PlayTests
 {
 	StringWriter output=new StringWriter();
 	Host host;
 	string screen;
 
-	public JobTests()
+	public PlayTests()
 	{
 		Console.SetOut(output);
 	}
