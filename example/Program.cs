@@ -140,7 +140,7 @@ public class Host
 				break;
 			case "press2":
 				if(!buttons.ContainsKey(words[1])) return Commands;
-				// A button that is not interactable takes no click.
+				// The help button is the one the level makes not interactable (while a hint plays); then it takes no click.
 				if(words[1]!="help" || level.HelpButton.GetComponent<Button>().interactable) buttons[words[1]]();
 				break;
 			case "wait2":
